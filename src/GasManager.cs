@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GasManager : MonoBehaviour 
+{
+	public int phase;
+}

@@ -1,0 +1,25 @@
+// Stand-in for Unity Ads (UnityEngine.Advertisements). No ad can be shown here, so Show answers
+// Failed; only a test's own call sets another result.
+using System;
+
+namespace UnityEngine.Advertisements
+{
+    public enum ShowResult { Failed, Skipped, Finished }
+
+    public class ShowOptions
+    {
+        public Action<ShowResult> resultCallback;
+    }
+
+    public static class Advertisement
+    {
+        public static bool isSupported => true;
+        public static bool isInitialized { get; private set; }
+        /// <summary>What Show answers.</summary>
+        public static ShowResult result = ShowResult.Failed;
+
+        public static void Initialize(string gameId, bool testMode) => isInitialized = true;
+
+        public static void Show(string placementId, ShowOptions showOptions) => showOptions?.resultCallback?.Invoke(result);
+    }
+}
