@@ -582,6 +582,7 @@ public class PlayerManager : MonoBehaviour
 			{
 				int top5 = EncryptedPlayerPrefs.GetInt("top5");
 				top5++;
+				EncryptedPlayerPrefs.SetInt("top5", top5);
 			}
 			
 			int rating = EncryptedPlayerPrefs.GetInt("rating");
@@ -654,6 +655,7 @@ public class PlayerManager : MonoBehaviour
 
 	IEnumerator StartStun(float time)
 	{
+		stunned = true;
 		if(photonView.isMine)
 		{
 			GetComponent<AxisPlayerMove>().isStunned = true;
@@ -676,6 +678,7 @@ public class PlayerManager : MonoBehaviour
 	public void FinishStun()
 	{
 		StopCoroutine("StartStun");
+		stunned = false;
 
 		if(photonView.isMine)
 		{
@@ -828,6 +831,7 @@ public class PlayerManager : MonoBehaviour
 		int damage = (int) parms[0];
 		float time = (float) parms[1];
 		int viewID = (int) parms[2];
+		burning = true;
 
 		foreach(ParticleSystem part in burnFXS)
 		{
@@ -859,6 +863,7 @@ public class PlayerManager : MonoBehaviour
 	public void FinishBurn()
 	{
 		StopCoroutine("StartBurn");
+		burning = false;
 
 		foreach(ParticleSystem part in burnFXS)
 		{
