@@ -153,12 +153,13 @@ public static class PhotonNetwork
         return go;
     }
 
-    // Each step a view of this client writes its state; a remote view reads what its owner sent.
-    internal static void Serialize()
+    // Each step a remote view reads what its owner sent, before the scripts' Update; after it, a
+    // view of this client writes its state.
+    internal static void Serialize(bool write)
     {
         foreach (PhotonView v in Host.objects.Where(g => g.live).SelectMany(g => g.components.OfType<PhotonView>()).ToList())
         {
-            if (!v.isMine && v.received == null) continue;
+            if (v.isMine != write || (!write && v.received == null)) continue;
             PhotonStream stream = new PhotonStream(v.isMine, v.isMine ? null : v.received);
             foreach (UnityEngine.MonoBehaviour b in v.gameObject.components.OfType<UnityEngine.MonoBehaviour>().ToList())
                 Host.Send(b, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
