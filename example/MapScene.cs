@@ -125,7 +125,11 @@ public static class MapScene
         pm.skillButtons = Child(player, "SkillButtons", false);
         foreach (SkillDatabase.SkillBase.SkillType type in Enum.GetValues(typeof(SkillDatabase.SkillBase.SkillType)))
             if (type != SkillDatabase.SkillBase.SkillType.None)
-                Add<Skill>(pm.skillButtons, type.ToString()).cdSprite = Add<UISprite>(pm.skillButtons.transform.Find(type.ToString()).gameObject, "Cooldown");
+            {
+                Skill button = Add<Skill>(pm.skillButtons, type.ToString());
+                button.cdSprite = Add<UISprite>(button.gameObject, "Cooldown");
+                button.gameObject.SetActive(false);
+            }
         GameObject detector = Child(player, "ItemDetector", false);
         pm.idm = detector.AddComponent<ItemDetectorManager>();
         pm.idm.pm = pm;
