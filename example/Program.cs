@@ -26,8 +26,8 @@ public static class Program
         PlayerStats enemyStats = other.GetComponent<PlayerStats>();
         PhotonNetwork.ReceiveFromOwner(enemy.photonView, enemy.anim.transform.rotation, other.transform.position, false, enemyStats.health, enemyStats.maxHealth);
         Host.Step();
-        Console.WriteLine($"{other.transform.Find("PlayerUI").Find("Name").GetComponent<UILabel>().text} appears " +
-            $"{Vector3.Distance(other.transform.position, me.transform.position):F1} m ahead with {enemyStats.health}/{enemyStats.maxHealth} health");
+        Console.WriteLine($"{other.transform.Find("PlayerUI").Find("Name").GetComponent<UILabel>().text} appears ahead " +
+            $"with {enemyStats.health}/{enemyStats.maxHealth} health");
 
         Skill[] skills = Enumerable.Range(0, me.skillButtons.transform.childCount).Select(i => me.skillButtons.transform.GetChild(i))
             .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<Skill>()).ToArray();

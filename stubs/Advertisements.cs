@@ -14,11 +14,10 @@ namespace UnityEngine.Advertisements
     public static class Advertisement
     {
         public static bool isSupported => true;
-        public static bool isInitialized { get; private set; }
         /// <summary>What Show answers.</summary>
         public static ShowResult result = ShowResult.Failed;
 
-        public static void Initialize(string gameId, bool testMode) => isInitialized = true;
+        public static void Initialize(string gameId, bool testMode) { }
 
         public static void Show(string placementId, ShowOptions showOptions) => showOptions?.resultCallback?.Invoke(result);
     }

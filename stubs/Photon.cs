@@ -19,7 +19,7 @@ namespace Photon
 [System.AttributeUsage(System.AttributeTargets.Method)]
 public class PunRPC : System.Attribute { }
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered }
+public enum PhotonTargets { All, MasterClient, AllBuffered }
 
 public class PhotonPlayer
 {
@@ -77,7 +77,7 @@ public class PhotonView : Component
     /// <summary>Runs the [PunRPC] method of that name on this view's object, on this client.</summary>
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
-        if (target == PhotonTargets.Others || (target == PhotonTargets.MasterClient && !PhotonNetwork.isMasterClient)) return;
+        if (target == PhotonTargets.MasterClient && !PhotonNetwork.isMasterClient) return;
         foreach (UnityEngine.MonoBehaviour b in gameObject.components.OfType<UnityEngine.MonoBehaviour>().ToList())
         {
             MethodInfo m = Host.Method(b.GetType(), methodName);
