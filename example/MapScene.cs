@@ -11,7 +11,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public static class MapScene
 {
-    public const int SlotItems = 3;
+    const int SlotItems = 3;
 
     // Skills of the main-hand weapons, by item index.
     static readonly SkillDatabase.SkillBase.SkillType[,] weaponSkills =

@@ -81,7 +81,7 @@ public class JobTests : SceneTest
         Assert.EndsWith("c2,", me.backpackDbCode);
         Assert.Same(me.equipClip, me.source.lastOneShot);
         me.photonView.RPC("EquipItem", PhotonTargets.AllBuffered, "Helmet", 0, true, "h0");
-        Assert.Equal(0, Enumerable.Range(0, 3).Count(i => me.hairSlot.transform.GetChild(i).gameObject.activeSelf));
+        Assert.Equal(0, Enumerable.Range(0, me.hairSlot.transform.childCount).Count(i => me.hairSlot.transform.GetChild(i).gameObject.activeSelf));
         // Only the start weapon sets the skill buttons; a later weapon shows its skills on the panel.
         me.photonView.RPC("EquipItem", PhotonTargets.AllBuffered, "MainHandWeapon", 1, true, "w1");
         Assert.Equal(new[] { "Melee", "CriticalStrike" }, Enumerable.Range(0, me.skillButtons.transform.childCount)
