@@ -38,10 +38,15 @@ public static class Program
             foreach (Skill skill in skills) typeof(Skill).GetMethod(skill.name).Invoke(skill, null);
             Host.Step();
             for (; shown < enemy.hudText.entries.Count; shown++)
+            {
                 Console.WriteLine($"  hit {enemy.hudText.entries[shown].text}: Player2 health {enemyStats.health}/{enemyStats.maxHealth}");
+                // Player2's own client counts each hit for Player1.
+                me.photonView.RPC("AddDamageStat", PhotonTargets.All, me.photonView.viewID, -int.Parse(enemy.hudText.entries[shown].text));
+            }
         }
 
-        // Player2's own client saw it die and tells the room.
+        // Player2's own client saw it die, counts the kill for Player1 and tells the room.
+        me.photonView.RPC("AddKillStat", PhotonTargets.All, me.photonView.viewID);
         em.GetComponent<PhotonView>().RPC("SetMeDeath", PhotonTargets.All, enemy.photonView.viewID);
         Host.Run(3.1f);
         Console.WriteLine($"{wm.lbl_Result.text}  Rank {wm.lbl_Rank.text}  Kills {wm.lbl_Kills.text}  " +

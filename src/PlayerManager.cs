@@ -384,7 +384,7 @@ public class PlayerManager : MonoBehaviour
 
 	void OnTriggerStay(Collider col)
 	{
-		if(col.tag == "Gas")
+		if(col.tag == "Gas" && photonView.isMine)
 		{
 			if(isGasProcess == false)
 			{
@@ -421,7 +421,7 @@ public class PlayerManager : MonoBehaviour
 			return;
 		}
 
-		if(viewID != 999999)
+		if(viewID != 999999 && photonView.isMine)
 		{
 			PlayerManager pm = PhotonView.Find(viewID).GetComponent<PlayerManager>();
 			pm.photonView.RPC("AddDamageStat", PhotonTargets.All, viewID, damage);
@@ -433,7 +433,7 @@ public class PlayerManager : MonoBehaviour
 
 		if(ps.health <= 0)
 		{
-			if(viewID != 999999)
+			if(viewID != 999999 && photonView.isMine)
 			{
 				PlayerManager pm = PhotonView.Find(viewID).GetComponent<PlayerManager>();
 				pm.photonView.RPC("AddKillStat", PhotonTargets.All, viewID);
@@ -462,9 +462,12 @@ public class PlayerManager : MonoBehaviour
 		{
 			myKills++;
 		
-			int kills = EncryptedPlayerPrefs.GetInt("kills");
-			kills++;
-			EncryptedPlayerPrefs.SetInt("kills", kills);
+			if(photonView.isMine)
+			{
+				int kills = EncryptedPlayerPrefs.GetInt("kills");
+				kills++;
+				EncryptedPlayerPrefs.SetInt("kills", kills);
+			}
 		}
 	}
 

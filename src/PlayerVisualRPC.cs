@@ -205,6 +205,7 @@ public class PlayerVisualRPC : MonoBehaviour
     public void rpc_ThrowIcelance(int damage, int viewID)
     {
         GameObject icelanceIns = Instantiate(icelance, skillFirePoint.position, skillFirePoint.rotation);
+        icelanceIns.GetComponent<RangedSkillManager>().viewID = viewID;
         if (GetComponent<PhotonView>().isMine)
         {
             RangedSkillManager rs = icelanceIns.GetComponent<RangedSkillManager>();
@@ -218,6 +219,7 @@ public class PlayerVisualRPC : MonoBehaviour
     public void rpc_ThrowFrostbolt(int damage, int viewID)
     {
         GameObject frostboltIns = Instantiate(frostbolt, skillFirePoint.position, skillFirePoint.rotation);
+        frostboltIns.GetComponent<RangedSkillManager>().viewID = viewID;
         if (GetComponent<PhotonView>().isMine)
         {
             RangedSkillManager rs = frostboltIns.GetComponent<RangedSkillManager>();
@@ -232,6 +234,7 @@ public class PlayerVisualRPC : MonoBehaviour
     public void rpc_ThrowFireball(int damage, int viewID)
     {
         GameObject fireballIns = Instantiate(fireball, skillFirePoint.position, skillFirePoint.rotation);
+        fireballIns.GetComponent<RangedSkillManager>().viewID = viewID;
         if (GetComponent<PhotonView>().isMine)
         {
             RangedSkillManager rs = fireballIns.GetComponent<RangedSkillManager>();
@@ -246,6 +249,7 @@ public class PlayerVisualRPC : MonoBehaviour
     public void rpc_ThrowFireblast(int damage, int viewID)
     {
         GameObject fireblastIns = Instantiate(fireblast, skillFirePoint.position, skillFirePoint.rotation);
+        fireblastIns.GetComponent<RangedSkillManager>().viewID = viewID;
         if (GetComponent<PhotonView>().isMine)
         {
             RangedSkillManager rs = fireblastIns.GetComponent<RangedSkillManager>();
@@ -260,6 +264,7 @@ public class PlayerVisualRPC : MonoBehaviour
     public void rpc_ThrowThunderbolt(int damage, int viewID)
     {
         GameObject thunderboltIns = Instantiate(thunderbolt, skillFirePoint.position, skillFirePoint.rotation);
+        thunderboltIns.GetComponent<RangedSkillManager>().viewID = viewID;
         if (GetComponent<PhotonView>().isMine)
         {
             RangedSkillManager rs = thunderboltIns.GetComponent<RangedSkillManager>();

@@ -15,12 +15,12 @@ public class RangedSkillManager : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (!enabled) { return; }
         if (other.tag == "Player")
         {
             PhotonView photonView = other.GetComponent<PhotonView>();
             PlayerManager pm = other.GetComponent<PlayerManager>();
             if (photonView.viewID == viewID) { return; }
+            if (!enabled) { Destroy(gameObject); return; }
             if (skillType == SkillType.Stun)
             {
                 photonView.RPC("TakeDamage", PhotonTargets.All, damage, viewID);

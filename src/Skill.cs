@@ -273,7 +273,7 @@ public class Skill : MonoBehaviour {
             {
                 if(hit.transform.tag != "BuffContainer")
                 {
-                    float dist = Vector3.Distance(hit.transform.position, tf.position);
+                    float dist = hit.distance;
                     
                     if (dist >= 3)
                     {
@@ -305,6 +305,7 @@ public class Skill : MonoBehaviour {
             pm.GetComponent<AxisPlayerMove>().isSpellCasting = false;
             isFrostBolt = false;
             pm.frostBoltArrow.SetActive(false);
+            pm.canUseSkill = true;
         }
 
         if (cdSprite.fillAmount > 0)
@@ -322,8 +323,18 @@ public class Skill : MonoBehaviour {
 
     public void FrostboltEnd()
     {
-        if (pm.stunned)
+        if (!isFrostBolt)
             return;
+
+        if (pm.stunned)
+        {
+            isCasting = false;
+            pm.GetComponent<AxisPlayerMove>().isSpellCasting = false;
+            isFrostBolt = false;
+            pm.frostBoltArrow.SetActive(false);
+            pm.canUseSkill = true;
+            return;
+        }
 
         if (cdSprite.fillAmount <= 0)
         {
@@ -353,6 +364,7 @@ public class Skill : MonoBehaviour {
             pm.GetComponent<AxisPlayerMove>().isSpellCasting = false;
             isIceLance = false;
             pm.iceLanceArrow.SetActive(false);
+            pm.canUseSkill = true;
         }
 
         if (cdSprite.fillAmount > 0)
@@ -370,8 +382,18 @@ public class Skill : MonoBehaviour {
 
     public void IcelanceEnd()
     {
-        if (pm.stunned)
+        if (!isIceLance)
             return;
+
+        if (pm.stunned)
+        {
+            isCasting = false;
+            pm.GetComponent<AxisPlayerMove>().isSpellCasting = false;
+            isIceLance = false;
+            pm.iceLanceArrow.SetActive(false);
+            pm.canUseSkill = true;
+            return;
+        }
 
         if (cdSprite.fillAmount <= 0)
         {
@@ -401,6 +423,7 @@ public class Skill : MonoBehaviour {
             pm.GetComponent<AxisPlayerMove>().isSpellCasting = false;
             isFireball = false;
             pm.fireBallArrow.SetActive(false);
+            pm.canUseSkill = true;
         }
         
         if (cdSprite.fillAmount > 0)
@@ -418,8 +441,18 @@ public class Skill : MonoBehaviour {
 
     public void FireballEnd()
     {
-        if (pm.stunned)
+        if (!isFireball)
             return;
+
+        if (pm.stunned)
+        {
+            isCasting = false;
+            pm.GetComponent<AxisPlayerMove>().isSpellCasting = false;
+            isFireball = false;
+            pm.fireBallArrow.SetActive(false);
+            pm.canUseSkill = true;
+            return;
+        }
 
         if (cdSprite.fillAmount <= 0)
         {
@@ -449,6 +482,7 @@ public class Skill : MonoBehaviour {
             pm.GetComponent<AxisPlayerMove>().isSpellCasting = false;
             isFireblast = false;
             pm.fireBlastArrow.SetActive(false);
+            pm.canUseSkill = true;
         }
         
         if (cdSprite.fillAmount > 0)
@@ -466,8 +500,18 @@ public class Skill : MonoBehaviour {
 
     public void FireblastEnd()
     {
-        if (pm.stunned)
+        if (!isFireblast)
             return;
+
+        if (pm.stunned)
+        {
+            isCasting = false;
+            pm.GetComponent<AxisPlayerMove>().isSpellCasting = false;
+            isFireblast = false;
+            pm.fireBlastArrow.SetActive(false);
+            pm.canUseSkill = true;
+            return;
+        }
 
         if (cdSprite.fillAmount <= 0)
         {
@@ -497,6 +541,7 @@ public class Skill : MonoBehaviour {
             pm.GetComponent<AxisPlayerMove>().isSpellCasting = false;
             isThunderbolt = false;
             pm.thunderBoltArrow.SetActive(false);
+            pm.canUseSkill = true;
         }
         
         if (cdSprite.fillAmount > 0)
@@ -514,8 +559,18 @@ public class Skill : MonoBehaviour {
 
     public void ThunderboltEnd()
     {
-        if (pm.stunned)
+        if (!isThunderbolt)
             return;
+
+        if (pm.stunned)
+        {
+            isCasting = false;
+            pm.GetComponent<AxisPlayerMove>().isSpellCasting = false;
+            isThunderbolt = false;
+            pm.thunderBoltArrow.SetActive(false);
+            pm.canUseSkill = true;
+            return;
+        }
 
         if (cdSprite.fillAmount <= 0)
         {

@@ -185,7 +185,7 @@ public class JobTests : SceneTest
         WorldManager wm = Game.wm;
         Assert.Equal(("BETTER LUCK NEXT TIME", "#2", "0", "0"), (wm.lbl_Result.text, wm.lbl_Rank.text, wm.lbl_Kills.text, wm.lbl_TotalDamage.text));
         Assert.Equal(wm.lbl_Rewards.text, Game.Pref("coins").ToString());
-        Assert.Equal((1, 9), (Game.Pref("top5"), Game.Pref("rating")));
+        Assert.Equal((1, 9, 0), (Game.Pref("top5"), Game.Pref("rating"), Game.Pref("kills")));
         Host.Run(3.1f, 0.1f);
         Assert.True(wm.gameOverScreen.activeSelf);
         Host.Run(10, 0.1f);

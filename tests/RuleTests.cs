@@ -18,8 +18,8 @@ public class RuleTests : SceneTest
         Assert.Empty(enemy.hudText.entries);
         enemy.photonView.RPC("TakeDamage", PhotonTargets.All, 150, me.photonView.viewID);
         enemy.photonView.RPC("TakeDamage", PhotonTargets.All, 10, me.photonView.viewID);
-        Assert.Equal((true, 0f, 1, 150), (enemy.isDead, enemy.GetComponent<PlayerStats>().health, me.myKills, me.myTotalDamage));
-        // A remote copy's death shows no result screen here and pays nothing.
+        Assert.Equal((true, 0f, 0, 0), (enemy.isDead, enemy.GetComponent<PlayerStats>().health, me.myKills, me.myTotalDamage));
+        // A remote copy's owner sends the hit and kill stats; its death shows no result screen here and pays nothing.
         Assert.Equal(("", 0), (Game.wm.lbl_Result.text, Game.Pref("coins")));
         Assert.Null(GameObject.Find("PlayerChest"));
     }
@@ -106,6 +106,9 @@ public class RuleTests : SceneTest
         enemy.photonView.RPC("rpc_ThrowFireball", PhotonTargets.All, 10, enemy.photonView.viewID);
         Host.Step();
         Assert.Equal(90, enemy.GetComponent<PlayerStats>().health);
+        me.transform.position = GameObject.Find("Fireball").transform.position;
+        Host.Step();
         Assert.Equal(me.GetComponent<PlayerStats>().maxHealth, me.GetComponent<PlayerStats>().health);
+        Assert.Null(GameObject.Find("Fireball"));
     }
 }

@@ -39,7 +39,15 @@ public class SkillTests : SceneTest
         PlayerManager enemy = Game.Enemy(me, 1.5f);
         PlayerStats ps = me.GetComponent<PlayerStats>(), eps = enemy.GetComponent<PlayerStats>();
         AxisPlayerMove apm = me.GetComponent<AxisPlayerMove>();
-        Skill[] s = Game.Buttons(me, T.Frostbolt, T.Thundernova, T.Frostnova, T.Firenova, T.Teleport);
+        Skill[] s = Game.Buttons(me, T.Frostbolt, T.Thundernova, T.Frostnova, T.Firenova, T.Teleport, T.Fireball);
+        s[5].FireballStart();
+        s[0].FrostboltStart();
+        s[0].FrostboltEnd();
+        Assert.True(!me.canUseSkill && me.fireBallArrow.activeSelf && !me.frostBoltArrow.activeSelf);
+        me.photonView.RPC("Stunned", PhotonTargets.All, 0.1f);
+        s[5].FireballEnd();
+        Assert.True(me.canUseSkill && !me.fireBallArrow.activeSelf && !apm.isSpellCasting);
+        Host.Run(0.2f, 0.1f);
         s[0].FrostboltStart();
         Assert.True(me.frostBoltArrow.activeSelf && apm.isSpellCasting && !me.canUseSkill);
         s[0].FrostboltEnd();
@@ -60,7 +68,7 @@ public class SkillTests : SceneTest
         PhotonNetwork.ReceiveFromOwner(enemy.photonView, Quaternion.identity, new Vector3(0, 0, 6), false, eps.health, eps.maxHealth);
         Host.Step(0.1f);
         s[4].Teleport();
-        Assert.Equal(new Vector3(0, 0, 3), me.transform.position);
+        Assert.Equal(new Vector3(0, 0, 2.5f), me.transform.position);
     }
 
     [Fact]
