@@ -26,6 +26,8 @@ public class PlayerNetworking : Photon.MonoBehaviour
 	void Start()
 	{
 		playerName.text = GetComponent<PhotonView>().owner.NickName;
+		realPos = transform.position;
+		realRot = character.transform.rotation;
 
 		if(photonView.isMine)
 		{
