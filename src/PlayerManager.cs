@@ -59,6 +59,7 @@ public class PlayerManager : MonoBehaviour
 	public bool slowed;
 	public bool stunned; 
 	public bool burning;
+	private bool slowLasts, hamstringLasts;
 
 	#region Arrows
 	public GameObject frostBoltArrow;
@@ -728,7 +729,7 @@ public class PlayerManager : MonoBehaviour
 
 	IEnumerator StartSlow(float time)
 	{
-		slowed = true;
+		slowed = slowLasts = true;
 
 		if(photonView.isMine)
 		{
@@ -751,11 +752,12 @@ public class PlayerManager : MonoBehaviour
 	public void FinishSlow()
 	{
 		StopCoroutine("StartSlow");
-		slowed = false;
+		slowLasts = false;
+		slowed = hamstringLasts;
 
 		if(photonView.isMine)
 		{
-			GetComponent<AxisPlayerMove>().isSlowed = false;
+			GetComponent<AxisPlayerMove>().isSlowed = slowed;
 		}
 
 		foreach(ParticleSystem part in slowFXS)
@@ -943,7 +945,7 @@ public class PlayerManager : MonoBehaviour
 
 	IEnumerator StartHamstring(float time)
 	{
-		slowed = true;
+		slowed = hamstringLasts = true;
 
 		if(photonView.isMine)
 		{
@@ -966,11 +968,12 @@ public class PlayerManager : MonoBehaviour
 	public void FinishHamstring()
 	{
 		StopCoroutine("StartHamstring");
-		slowed = false;
+		hamstringLasts = false;
+		slowed = slowLasts;
 
 		if(photonView.isMine)
 		{
-			GetComponent<AxisPlayerMove>().isSlowed = false;
+			GetComponent<AxisPlayerMove>().isSlowed = slowed;
 		}
 
 		foreach(ParticleSystem part in hamstringFXS)
